@@ -90,7 +90,7 @@ namespace Client
             {
                 if (_clientSocket != null)
                 {
-                    byte[] byteData = new Server.Segment(string.Empty, DataIdentifier.ClientLogout).GetDataStream();
+                    byte[] byteData = new Server.Segment(string.Empty, DataIdentifier.Logout).GetDataStream();
 
                     // The logout is sent synchronously so it leaves before the socket is closed.
                     _clientSocket.SendTo(byteData, 0, byteData.Length, SocketFlags.None, _epServer);
@@ -169,12 +169,7 @@ namespace Client
         {
             try
             {
-                _clientSocket.EndReceive(ar, out SocketError errorCode);
-
-                if (errorCode != SocketError.Success)
-                {
-                    throw new Exception($"UDP Client EndReceive Error: {errorCode}");
-                }
+                _clientSocket.EndReceiveFrom(ar, ref _epServer);
 
                 Server.Segment segment;
                 int position = 0;
@@ -184,7 +179,7 @@ namespace Client
                     {
                         // Reads consecutive segments from the datagram, with the constructor
                         // advancing position past each one.
-                        segment = new Server.Segment(_dataStream, position, ref position);
+                        segment = new Server.Segment(_dataStream, position, out position);
                         // A Null identifier marks the end of the batch and is not queued.
                         if (!segment.DataIdentifier.Equals(DataIdentifier.Null))
                         {

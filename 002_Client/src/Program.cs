@@ -9,7 +9,7 @@ namespace Client
         {
             Client client = new Client("Client1");
 
-            client.Connect("192.168.0.10");
+            client.Connect(args.Length > 0 ? args[0] : "192.168.0.10");
 
             // waits for a key press
             while (!Console.KeyAvailable)

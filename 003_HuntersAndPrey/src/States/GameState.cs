@@ -14,7 +14,6 @@ using Keys = Microsoft.Xna.Framework.Input.Keys;
 using Mouse = Microsoft.Xna.Framework.Input.Mouse;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 using Server;
-using Text = HuntersAndPrey.UI.Text;
 
 namespace HuntersAndPrey.States
 {
@@ -145,7 +144,7 @@ namespace HuntersAndPrey.States
         private void StartGameButtonOnClick(object sender, EventArgs e)
         {
             _mutex.WaitOne();
-            _sendSegments.Add(new Segment(string.Empty, DataIdentifier.StartGame));
+            _sendSegments.Add(new Segment(string.Empty, DataIdentifier.Gamestart));
             _mutex.ReleaseMutex();
         }
 
@@ -167,7 +166,7 @@ namespace HuntersAndPrey.States
             }
             finally
             {
-                _camera = new Camera(_graphicsDevice.Viewport, 3000, 2000);
+                _camera = new Camera(_graphicsDevice.Viewport, 3000, 2000, 1f);
                 _camera.Position = _player.Position;
                 _clientEndPoint = _client.ClientEndPoint;
             }
@@ -353,12 +352,12 @@ namespace HuntersAndPrey.States
 
                 foreach (Projectile projectile in _projectileTransmission)
                 {
-                    _sendSegments.Add(new Segment(Vector2.Normalize(projectile.Velocity), DataIdentifier.Shot));
+                    _sendSegments.Add(new Segment(Vector2.Normalize(projectile.Velocity), DataIdentifier.Projectile));
                 }
 
                 while (_enemiesHit.Count > 0)
                 {
-                    Segment segment = new Segment(_enemiesHit.Dequeue(), DataIdentifier.HitPlayer);
+                    Segment segment = new Segment(_enemiesHit.Dequeue(), DataIdentifier.ArrowKill);
                     _sendSegments.Add(segment);
                 }
 
@@ -423,9 +422,9 @@ namespace HuntersAndPrey.States
         private void HandleReceive()
         {
             _currentSegmentEndpoint = string.Empty;
-            while (_client.TryDequeueSegment(ref _currentSegment))
+            while (_client.TryDequeueSegment(out _currentSegment))
             {
-                if (Equals(_currentSegment.DataIdentifier, DataIdentifier.Endpoint))
+                if (Equals(_currentSegment.DataIdentifier, DataIdentifier.Identifier))
                 {
                     _currentSegmentEndpoint = _currentSegment.Message;
                     continue;
@@ -440,7 +439,7 @@ namespace HuntersAndPrey.States
                 {
                     switch (_currentSegment.DataIdentifier)
                     {
-                        case DataIdentifier.SendNumber:
+                        case DataIdentifier.Counter:
                             // The counter wraps from 9999 back to 0, so a small number right after
                             // a large one still counts as newer. For example, if the last number
                             // was 9995, an incoming 3 is newer, but an incoming 9990 is not.
@@ -450,6 +449,7 @@ namespace HuntersAndPrey.States
                                 // the same sender. Stale positions are ignored, while shots, hits
                                 // and the other segment types are applied whatever their order.
                                 _isCurrentSegmentNewer = true;
+                                _enemies[_currentSegmentEndpoint].LastSendNumber = _currentSegment.SendNumber;
                             }
                             else
                             {
@@ -463,15 +463,15 @@ namespace HuntersAndPrey.States
                             // checks match what is drawn.
                             if (_isCurrentSegmentNewer)
                             {
-                                if (_currentSegment.TryGetVector(ref _enemyTryGetVector))
+                                if (_currentSegment.TryGetVector(out _enemyTryGetVector))
                                 {
                                     _enemies[_currentSegmentEndpoint].Position = _enemyTryGetVector;
                                     _enemies[_currentSegmentEndpoint].Hitbox.Position = _enemyTryGetVector;
                                 }
                             }
                             break;
-                        case DataIdentifier.Shot:
-                            if (_currentSegment.TryGetVector(ref _enemyTryGetVector))
+                        case DataIdentifier.Projectile:
+                            if (_currentSegment.TryGetVector(out _enemyTryGetVector))
                             {
                                 // The shot arrives as a unit direction. It is scaled by the same
                                 // ProjectileSpeed used locally, so remote arrows fly at the same
@@ -486,7 +486,7 @@ namespace HuntersAndPrey.States
 
                             break;
 
-                        case DataIdentifier.HitPlayer:
+                        case DataIdentifier.ArrowKill:
                             // In deathmatch a hit respawns the victim instead of removing them.
                             // Message holds the victim's endpoint and _currentSegmentEndpoint
                             // holds the shooter's.
@@ -533,7 +533,7 @@ namespace HuntersAndPrey.States
                                     // owns it. Update already holds it around HandleReceive, so
                                     // this inner wait and release must stay paired.
                                     _mutex.WaitOne();
-                                    _sendSegments.Add(new Segment(string.Empty, DataIdentifier.GameOver));
+                                    _sendSegments.Add(new Segment("placeholder", DataIdentifier.SweetVictory));
                                     _mutex.ReleaseMutex();
                                     _gameOver = true;
                                 }
@@ -544,12 +544,12 @@ namespace HuntersAndPrey.States
                             _scoreboard.Increment(_currentSegmentEndpoint, 1);
                             break;
 
-                        case DataIdentifier.Mirror:
+                        case DataIdentifier.PlayerFlip:
                             _enemies[_currentSegmentEndpoint].Mirror = _currentSegment.IsFlipped
                                 ? SpriteEffects.FlipHorizontally
                                 : SpriteEffects.None;
                             break;
-                        case DataIdentifier.Disconnect:
+                        case DataIdentifier.ForeignLogout:
                         {
                             _enemies.Remove(_currentSegmentEndpoint);
                             // After the game ends, a leaving player stays on the scoreboard so the
@@ -562,12 +562,12 @@ namespace HuntersAndPrey.States
                             _scoreboard.Remove(_currentSegmentEndpoint);
                             break;
                         }
-                        case DataIdentifier.PlayerRespawned:
+                        case DataIdentifier.Spawnposition:
                             if (Equals(_currentSegmentEndpoint, _clientEndPoint))
                             {
                                 // The spawn point is always stored for later deathmatch respawns,
                                 // but the player is only moved there before the match starts.
-                                _currentSegment.TryGetVector(ref _spawnPosition);
+                                _currentSegment.TryGetVector(out _spawnPosition);
                                 if (!_gameStarted)
                                 {
                                     _player.Position = _spawnPosition;
@@ -577,7 +577,7 @@ namespace HuntersAndPrey.States
 
                             break;
 
-                        case DataIdentifier.StartGame:
+                        case DataIdentifier.Gamestart:
                             _gameStarted = true;
                             _startGameButton.IsVisible = false;
                             SoundManager.Play(_player.Voicepack, Voicelines.BattleScream);
@@ -587,7 +587,7 @@ namespace HuntersAndPrey.States
                             }
                             break;
 
-                        case DataIdentifier.GameOver:
+                        case DataIdentifier.SweetVictory:
                             // The winner is the sender of GameOver, and their voice pack is handed
                             // on to the winners' screen.
                             HandleVictory(_currentSegmentEndpoint, _enemies[_currentSegmentEndpoint].Voicepack);
@@ -619,7 +619,7 @@ namespace HuntersAndPrey.States
                     {
                         switch (_currentSegment.DataIdentifier)
                         {
-                            case DataIdentifier.Name:
+                            case DataIdentifier.AcceptLogin:
                             {
                                 // The first Name segment addressed to this client confirms the
                                 // login and adds it to the scoreboard with the colour the server
@@ -633,12 +633,12 @@ namespace HuntersAndPrey.States
                     }
                     else
                     {
-                        if (Equals(_currentSegment.DataIdentifier, DataIdentifier.LogIn) || Equals(_currentSegment.DataIdentifier, DataIdentifier.Name) || Equals(_currentSegment.DataIdentifier, DataIdentifier.Gamemode))
+                        if (Equals(_currentSegment.DataIdentifier, DataIdentifier.ForeignLogin) || Equals(_currentSegment.DataIdentifier, DataIdentifier.AcceptLogin) || Equals(_currentSegment.DataIdentifier, DataIdentifier.GamemodeInfo))
                         {
                             switch (_currentSegment.DataIdentifier)
                             {
-                                case DataIdentifier.LogIn:
-                                case DataIdentifier.Name:
+                                case DataIdentifier.ForeignLogin:
+                                case DataIdentifier.AcceptLogin:
                                     // This guard keeps duplicate LogIn or Name segments for the
                                     // same endpoint from adding the enemy twice.
                                     if (!_enemies.ContainsKey(_currentSegment.GetEndpoint()))
@@ -659,7 +659,7 @@ namespace HuntersAndPrey.States
                                     }
                                     break;
 
-                                case DataIdentifier.Gamemode:
+                                case DataIdentifier.GamemodeInfo:
                                     _gamemode = _currentSegment.Message;
                                     break;
 
@@ -669,16 +669,16 @@ namespace HuntersAndPrey.States
                         }
                         else
                         {
-                            if (Equals(_currentSegment.DataIdentifier, DataIdentifier.PlayerRespawned))
+                            if (Equals(_currentSegment.DataIdentifier, DataIdentifier.Spawnposition))
                             {
-                               _currentSegment.TryGetVector(ref _spawnPosition);
+                               _currentSegment.TryGetVector(out _spawnPosition);
                                 if (!_gameStarted)
                                 {
                                     _player.Position = _spawnPosition;
                                     _player.Hitbox.Position = _spawnPosition;
                                 }
                             }
-                            else if (Equals(_currentSegment.DataIdentifier, DataIdentifier.StartGame))
+                            else if (Equals(_currentSegment.DataIdentifier, DataIdentifier.Gamestart))
                             {
                                 _gameStarted = true;
                                 _startGameButton.IsVisible = false;
@@ -688,11 +688,11 @@ namespace HuntersAndPrey.States
                                     SoundManager.Play(enemy.Value.Voicepack, Voicelines.BattleScream);
                                 }
                             }
-                            else if (Equals(_currentSegment.DataIdentifier, DataIdentifier.GameOver))
+                            else if (Equals(_currentSegment.DataIdentifier, DataIdentifier.SweetVictory))
                             {
                                 HandleVictory(_currentSegmentEndpoint, _player.Voicepack);
                             }
-                            else if (Equals(_currentSegment.DataIdentifier, DataIdentifier.HitPlayer) && _gamemode == "battleroyale" && !_gameOver)
+                            else if (Equals(_currentSegment.DataIdentifier, DataIdentifier.ArrowKill) && _gamemode == "battleroyale" && !_gameOver)
                             {
                                 if (Equals(_currentSegment.Message, _clientEndPoint))
                                 {
@@ -716,7 +716,7 @@ namespace HuntersAndPrey.States
                                 if (_scoreboard.NumberOfPlayersAlive() == 1 && !_player.IsDead)
                                 {
                                     _mutex.WaitOne();
-                                    _sendSegments.Add(new Segment("placeholder", DataIdentifier.GameOver));
+                                    _sendSegments.Add(new Segment("placeholder", DataIdentifier.SweetVictory));
                                     _mutex.ReleaseMutex();
                                     _gameOver = true;
                                 }

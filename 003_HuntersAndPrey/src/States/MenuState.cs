@@ -56,14 +56,21 @@ namespace HuntersAndPrey.States
             var buttonTexture = _content.Load<Texture2D>("Button/newButton");
             var buttonFont    = _content.Load<SpriteFont>("Controls/File");
 
-            // Both buttons are centred horizontally by subtracting half the texture width;
-            // vertically they sit 50 above and 150 below the screen middle.
+            // The buttons are centred horizontally by subtracting half the texture width;
+            // vertically they sit 50 above, 50 below and 150 below the screen middle.
             var connectGameButton = new Button(buttonTexture, buttonFont, 1f, true)
             {
                 Position = new Vector2(graphicsDevice.Viewport.Width / 2f - buttonTexture.Width / 2f, graphicsDevice.Viewport.Height / 2f - 50),
                 Text     = "Connect"
             };
             connectGameButton.Click += ConnectGameButtonOnClick;
+
+            var loadGameButton = new Button(buttonTexture, buttonFont, 1f, true)
+            {
+                Position = new Vector2(graphicsDevice.Viewport.Width / 2f - buttonTexture.Width / 2f, graphicsDevice.Viewport.Height / 2f + 50),
+                Text     = "Test"
+            };
+            loadGameButton.Click += LoadGameButton_Click;
 
             var quitGameButton = new Button(buttonTexture, buttonFont, 1f, true)
             {
@@ -77,6 +84,7 @@ namespace HuntersAndPrey.States
             _components = new List<Component>
             {
                 connectGameButton,
+                loadGameButton,
                 quitGameButton
             };
 
