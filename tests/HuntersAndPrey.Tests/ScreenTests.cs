@@ -45,7 +45,7 @@ namespace HuntersAndPrey.Tests
         }
 
         [Fact]
-        public void TheTestScreenTurnsItsSpriteAQuarterOnA()
+        public void TheTestScreenTurnsItsSpriteAQuarterOnAAndItsButtonStartsAMatch()
         {
             var test = _game.Run(() => new TestState(Game, Game.GraphicsDevice, Game.Content));
             _game.Run(() => Game.ChangeState(test));
@@ -56,6 +56,11 @@ namespace HuntersAndPrey.Tests
 
             Assert.Equal(MathHelper.PiOver2, sprite.Rotation, 3);
             Assert.Equal(MathHelper.PiOver2, sprite.Hitbox.Rotation, 3);
+
+            _game.Run(() => Click(ButtonOf(test, "Test transparency")));
+            _game.Frame();
+
+            Assert.IsType<GameState>(_game.CurrentState);
         }
 
         [Fact]
