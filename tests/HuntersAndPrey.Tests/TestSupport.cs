@@ -27,12 +27,13 @@ namespace HuntersAndPrey.Tests
     {
         private readonly Process _process;
         private readonly StringBuilder _output = new StringBuilder();
+        private readonly string _folder;
 
         public ServerProcess(string gamemode, int condition)
         {
-            var folder = Directory.CreateTempSubdirectory("server").FullName;
-            File.WriteAllText(Path.Combine(folder, "serverconfig.txt"), $"gamemode={gamemode}\r\ncondition={condition}");
-            _process = Terminal.Start("Server.dll", folder, _output);
+            _folder = Directory.CreateTempSubdirectory("server").FullName;
+            File.WriteAllText(Path.Combine(_folder, "serverconfig.txt"), $"gamemode={gamemode}\r\ncondition={condition}");
+            _process = Terminal.Start("Server.dll", _folder, _output);
             // The server is listening once port 30000 can no longer be bound.
             Wait.Until(() =>
             {
@@ -54,7 +55,11 @@ namespace HuntersAndPrey.Tests
             get { lock (_output) return _output.ToString(); }
         }
 
-        public void Dispose() => Terminal.Stop(_process);
+        public void Dispose()
+        {
+            Terminal.Stop(_process);
+            Directory.Delete(_folder, true);
+        }
     }
 
     /// <summary>Runs one of the built console programs under script(1), so it has a terminal.</summary>
