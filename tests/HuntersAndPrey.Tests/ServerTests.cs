@@ -10,6 +10,11 @@ namespace HuntersAndPrey.Tests
     /// <summary>The built server with real Client objects on 127.0.0.1 (jobs 1 to 8).</summary>
     public class ServerTests
     {
+        /// <summary>Waits for the spawn point given (or one closer to it than the tolerance), under the player's own Identifier.</summary>
+        private static void WaitForSpawnPoint(RemotePlayer player, Vector2 at, float tolerance = 0f) =>
+            player.Received.WaitFor(s => s.Sender == player.Endpoint && s.Segment.DataIdentifier == DataIdentifier.Spawnposition &&
+                                         s.Segment.TryGetVector(out var v) && (v == at || Vector2.Distance(v, at) < tolerance), "the spawn point " + at);
+
         [Fact]
         public void ALoginIsAnsweredWithNameColourSpawnPointAndGameMode()
         {
@@ -41,10 +46,8 @@ namespace HuntersAndPrey.Tests
             var newcomer = hunter.Received.WaitFor(DataIdentifier.AcceptLogin, prey.Endpoint).Segment;
             Assert.Equal("Prey", newcomer.GetName());
             Assert.Equal(Color.Blue, newcomer.GetColor());
-            hunter.Received.WaitFor(s => s.Sender == hunter.Endpoint && s.Segment.DataIdentifier == DataIdentifier.Spawnposition &&
-                                         s.Segment.TryGetVector(out var v) && v == new Vector2(300, 300), "the hunter's new spawn point");
-            prey.Received.WaitFor(s => s.Sender == prey.Endpoint && s.Segment.DataIdentifier == DataIdentifier.Spawnposition &&
-                                       s.Segment.TryGetVector(out var v) && Vector2.Distance(v, new Vector2(-300, -300)) < 0.01f, "the prey's spawn point");
+            WaitForSpawnPoint(hunter, new Vector2(300, 300));
+            WaitForSpawnPoint(prey, new Vector2(-300, -300), 0.01f);
         }
 
         [Fact]
@@ -103,16 +106,14 @@ namespace HuntersAndPrey.Tests
             using var server = new ServerProcess("deathmatch", 3);
             using var hunter = new RemotePlayer("Hunter");
             var prey = new RemotePlayer("Prey");
-            hunter.Received.WaitFor(s => s.Sender == hunter.Endpoint && s.Segment.DataIdentifier == DataIdentifier.Spawnposition &&
-                                         s.Segment.TryGetVector(out var v) && v == new Vector2(300, 300), "the two-player spawn point");
+            WaitForSpawnPoint(hunter, new Vector2(300, 300));
 
             prey.Dispose();
 
             var logout = hunter.Received.WaitFor(DataIdentifier.ForeignLogout);
             Assert.Equal(prey.Endpoint, logout.Sender);
             Assert.Equal(prey.Endpoint, logout.Segment.Message);
-            hunter.Received.WaitFor(s => s.Sender == hunter.Endpoint && s.Segment.DataIdentifier == DataIdentifier.Spawnposition &&
-                                         s.Segment.TryGetVector(out var v) && v == new Vector2(150, 150), "the one-player spawn point");
+            WaitForSpawnPoint(hunter, new Vector2(150, 150));
             Wait.Until(() => server.Output.Contains("Prey removed successfully"), "the removal");
         }
 
