@@ -250,7 +250,7 @@ namespace HuntersAndPrey.States
                     -_battleFieldDimensions.Height / 2f + _playerTexture.Height / 2f);
             }
             // The cooldown only runs once the match has started, so no shot can be fired before
-            // StartGame.
+            // Gamestart.
             if (!_shootingEnabled && _gameStarted)
             {
                 _currentProjectileCooldown += gameTime.ElapsedGameTime.TotalSeconds;
@@ -414,9 +414,9 @@ namespace HuntersAndPrey.States
         }
 
         /// <summary>
-        /// Drains every queued server segment. An Endpoint segment names the sender, and each
-        /// segment after it belongs to that sender until the next Endpoint segment. Segments that
-        /// arrive before any Endpoint segment are dropped, because the sender is reset to empty on
+        /// Drains every queued server segment. An Identifier segment names the sender, and each
+        /// segment after it belongs to that sender until the next Identifier segment. Segments that
+        /// arrive before any Identifier segment are dropped, because the sender is reset to empty on
         /// each call.
         /// </summary>
         private void HandleReceive()
@@ -588,7 +588,7 @@ namespace HuntersAndPrey.States
                             break;
 
                         case DataIdentifier.SweetVictory:
-                            // The winner is the sender of GameOver, and their voice pack is handed
+                            // The winner is the sender of SweetVictory, and their voice pack is handed
                             // on to the winners' screen.
                             HandleVictory(_currentSegmentEndpoint, _enemies[_currentSegmentEndpoint].Voicepack);
                             break;
@@ -621,7 +621,7 @@ namespace HuntersAndPrey.States
                         {
                             case DataIdentifier.AcceptLogin:
                             {
-                                // The first Name segment addressed to this client confirms the
+                                // The first AcceptLogin segment addressed to this client confirms the
                                 // login and adds it to the scoreboard with the colour the server
                                 // assigned.
                                 _isSelfLoggedIn = true;
@@ -639,7 +639,7 @@ namespace HuntersAndPrey.States
                             {
                                 case DataIdentifier.ForeignLogin:
                                 case DataIdentifier.AcceptLogin:
-                                    // This guard keeps duplicate LogIn or Name segments for the
+                                    // This guard keeps duplicate ForeignLogin or AcceptLogin segments for the
                                     // same endpoint from adding the enemy twice.
                                     if (!_enemies.ContainsKey(_currentSegment.GetEndpoint()))
                                     {
