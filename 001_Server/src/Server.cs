@@ -62,7 +62,8 @@ namespace Server
 			}
 			catch (Exception e)
 			{
-				throw new Exception(String.Concat("SendData Error: ", e.Message));
+				// Reported, not thrown: on an I/O completion thread a throw would end the server.
+				Console.WriteLine(String.Concat("SendData Error: ", e.Message));
 			}
 		}
 
@@ -150,6 +151,7 @@ namespace Server
                             }
                         case DataIdentifier.Logout:
                             {
+                                _mutex.WaitOne();
                                 if (_clients.ContainsKey(senderEndpoint))
                                 {
                                     _clients[senderEndpoint].Segments.Clear();
@@ -157,6 +159,7 @@ namespace Server
                                     _colorOffset++;
                                     ThreadPool.QueueUserWorkItem(UserLogOut, senderEndpoint);
                                 }
+                                _mutex.ReleaseMutex();
                                 break;
                             }
                         case DataIdentifier.Counter:
@@ -167,6 +170,12 @@ namespace Server
                         case DataIdentifier.Voicepack:
                             {
                                 _mutex.WaitOne();
+                                // Segments from an endpoint that is not logged in are dropped.
+                                if (!_clients.ContainsKey(senderEndpoint))
+                                {
+                                    _mutex.ReleaseMutex();
+                                    break;
+                                }
                                 _clients[senderEndpoint].Segments.Add(segment);
                                 _mutex.ReleaseMutex();
                                 break;
@@ -175,6 +184,12 @@ namespace Server
                         case DataIdentifier.ArrowKill:
                             {
                                 _mutex.WaitOne();
+                                // Segments from an endpoint that is not logged in are dropped.
+                                if (!_clients.ContainsKey(senderEndpoint))
+                                {
+                                    _mutex.ReleaseMutex();
+                                    break;
+                                }
                                 _clients[senderEndpoint].Score += 1;
                                 //Resolving victory in deathmatch
                                 if (_gamemode.Equals("deathmatch") && _clients[senderEndpoint].Score >= _condition)
@@ -189,6 +204,12 @@ namespace Server
                         case DataIdentifier.SweetVictory:
                             {
                                 _mutex.WaitOne();
+                                // Segments from an endpoint that is not logged in are dropped.
+                                if (!_clients.ContainsKey(senderEndpoint))
+                                {
+                                    _mutex.ReleaseMutex();
+                                    break;
+                                }
                                 _clients[senderEndpoint].Segments.Add(new Segment(senderEndpoint, DataIdentifier.SweetVictory));
                                 _mutex.ReleaseMutex();
                                 break;
@@ -203,8 +224,12 @@ namespace Server
 
                 _serverSocket.BeginReceiveFrom(_dataStream, 0, _dataStream.Length, SocketFlags.None, ref senderEndpoint, ReceiveData, senderEndpoint);
             }
-			catch (Exception)
+			catch (Exception e)
 			{
+				// Only this datagram is lost: the server listens again.
+				Console.WriteLine("Problem handling a datagram: " + e.Message);
+				EndPoint senderEndPoint = new IPEndPoint(IPAddress.Any, 0);
+				_serverSocket.BeginReceiveFrom(_dataStream, 0, _dataStream.Length, SocketFlags.None, ref senderEndPoint, ReceiveData, senderEndPoint);
 			}
 		}
 
@@ -226,7 +251,9 @@ namespace Server
 		private void UserLogOut(object epSender)
 		{
             //save client name
+            _mutex.WaitOne();
             var leavingClientName = _clients[(EndPoint)epSender].Name;
+            _mutex.ReleaseMutex();
             
             //give server some time to process logout and inform all other clients
             Thread.Sleep(1000);
@@ -302,9 +329,17 @@ namespace Server
                         offset += dataStream.Length;
                     }
 
-                    foreach (var client in _clients)
+                    _mutex.WaitOne();
+                    try
                     {
-                        _serverSocket.BeginSendTo(sendData, 0, sendData.Length, SocketFlags.None, client.Key, SendData, client.Key);
+                        foreach (var client in _clients)
+                        {
+                            _serverSocket.BeginSendTo(sendData, 0, sendData.Length, SocketFlags.None, client.Key, SendData, client.Key);
+                        }
+                    }
+                    finally
+                    {
+                        _mutex.ReleaseMutex();
                     }
                 }
                 catch (Exception e)

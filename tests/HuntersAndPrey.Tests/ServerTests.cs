@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Server;
@@ -65,6 +67,25 @@ namespace HuntersAndPrey.Tests
             Assert.Equal(new Vector2(-20.5f, 64), where);
             Assert.True(hunter.Received.WaitFor(DataIdentifier.PlayerFlip, prey.Endpoint).Segment.IsFlipped);
             Assert.Equal("pelrano", hunter.Received.WaitFor(DataIdentifier.Voicepack, prey.Endpoint).Segment.Message);
+        }
+
+        [Fact]
+        public void DatagramsTheServerCannotTakeLeaveItListening()
+        {
+            using var server = new ServerProcess("deathmatch", 3);
+            using var stranger = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            stranger.SendTo(new Segment(new Vector2(1, 2), DataIdentifier.Position).GetDataStream(), new IPEndPoint(IPAddress.Loopback, 30000));
+            using var hunter = new RemotePlayer("Hunter");
+
+            hunter.Send(new Segment(new Vector2(5, 6), DataIdentifier.Spawnposition));
+
+            // One position at a time, each relayed before the next is sent: a lock left held by
+            // the stranger's datagram would soon stop the server.
+            for (var i = 0; i < 50; i++)
+            {
+                hunter.Send(new Segment(new Vector2(3, i), DataIdentifier.Position));
+                hunter.Received.WaitFor(s => s.Segment.DataIdentifier == DataIdentifier.Position && s.Segment.TryGetVector(out var at) && at.Y == i, "position " + i);
+            }
         }
 
         [Fact]
