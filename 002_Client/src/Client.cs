@@ -162,8 +162,8 @@ namespace Client
         }
 
         /// <summary>
-        /// A decode failure or a receive error is swallowed by the outer catch, and listening then
-        /// stops for good because no new receive is started.
+        /// A decode failure or a receive error loses only that datagram: the outer catch starts a
+        /// new receive, until ClientDisconnect has closed the socket.
         /// </summary>
         private void ReceiveData(IAsyncResult ar)
         {
@@ -211,6 +211,10 @@ namespace Client
             }
             catch (Exception)
             {
+                if (!_clientSocket.SafeHandle.IsClosed)
+                {
+                    _clientSocket.BeginReceiveFrom(_dataStream, 0, _dataStream.Length, SocketFlags.None, ref _epServer, new AsyncCallback(ReceiveData), null);
+                }
             }
         }
 
@@ -222,8 +226,8 @@ namespace Client
             }
             catch (Exception e)
             {
-                // Thrown on an I/O completion thread, so nothing in this class catches it.
-                throw new Exception("SendData Error: " + e.Message);
+                // Reported, not thrown: on an I/O completion thread a throw would end the process.
+                Console.WriteLine("SendData Error: " + e.Message);
             }
         }
     }
