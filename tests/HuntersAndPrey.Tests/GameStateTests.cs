@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using HuntersAndPrey.Core;
 using HuntersAndPrey.States;
 using HuntersAndPrey.UI;
@@ -174,9 +175,37 @@ namespace HuntersAndPrey.Tests
             _game.FramesUntil(() => Prey.Mirror == SpriteEffects.FlipHorizontally, "Prey's facing");
 
             Assert.Equal(new Vector2(100, 100), _game.Run(() => Prey.Position));
+            // The counter wraps from 9999 to 0.
+            _prey.Send(new Segment(9995), new Segment(new Vector2(300, 300), DataIdentifier.Position));
+            _prey.Send(new Segment(0), new Segment(new Vector2(400, 400), DataIdentifier.Position));
+            _game.FramesUntil(() => Prey.Position == new Vector2(400, 400), "Prey's position after the wrap");
             _prey.Dispose();
             _game.FramesUntil(() => !Enemies.ContainsKey(_prey.Endpoint), "Prey to leave");
             Assert.Equal(1, _game.Run(() => Board.NumberOfPlayersAlive()));
+        }
+
+        [Fact]
+        public void AServerAddressThatCannotBeUsedLeavesThePlayerInTheMenu()
+        {
+            var folder = Directory.CreateTempSubdirectory("game").FullName;
+            File.WriteAllText(Path.Combine(folder, "config.txt"), "username=Player1\r\nserverip=no-address\r\nvoicepack=iris");
+            var gameFolder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                var menu = _game.Run(() => new MenuState(Game, Game.GraphicsDevice, Game.Content));
+                _game.Run(() => Game.ChangeState(menu));
+                _game.Frame();
+
+                _game.Run(() => Private.Call(menu, "ConnectGameButtonOnClick", null, EventArgs.Empty));
+
+                _game.FramesUntil(() => Private.Get<object>(Game, "_currentState") is MenuState, "the menu again");
+            }
+            finally
+            {
+                Environment.CurrentDirectory = gameFolder;
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

@@ -78,6 +78,28 @@ namespace HuntersAndPrey.Tests
             _game.Frame();
             Assert.Equal("Robin", Private.Get<string>(win, "_winner"));
             Assert.Equal("Deathmatch", Private.Get<string>(win, "_gamemode"));
+            // Every letter of the message is drawn over the white band: its darkest pixel is dark.
+            const string message = "The Deathmatch winner is Robin with 5 points!";
+            var lightest = _game.Run(() =>
+            {
+                var device = Game.GraphicsDevice;
+                var font = Game.Content.Load<SpriteFont>("Controls/File");
+                using var target = new RenderTarget2D(device, device.Viewport.Width, device.Viewport.Height);
+                device.SetRenderTarget(target);
+                win.Draw(new GameTime(), new SpriteBatch(device));
+                device.SetRenderTarget(null);
+                var pixels = new Color[target.Width * target.Height];
+                target.GetData(pixels);
+                var at = new Vector2(target.Width / 2f - 160, target.Height / 2f);
+                return Enumerable.Range(0, message.Length).Where(i => message[i] != ' ').Max(i =>
+                {
+                    var from = (int)(at.X + font.MeasureString(message.Substring(0, i)).X);
+                    var to = (int)(at.X + font.MeasureString(message.Substring(0, i + 1)).X);
+                    return Enumerable.Range(from, to - from).SelectMany(x => Enumerable.Range((int)at.Y, font.LineSpacing)
+                        .Select(y => (int)pixels[y * target.Width + x].R)).Min();
+                });
+            });
+            Assert.True(lightest < 128, "a letter drawn under the band, its darkest red " + lightest);
 
             _game.Run(() => Click(ButtonOf(win, "Continue")));
             _game.Frame();

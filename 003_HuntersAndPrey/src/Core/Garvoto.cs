@@ -8,8 +8,8 @@ namespace HuntersAndPrey.Core
     internal class Garvoto : Voice
     {
         /// <summary>
-        /// The instance the background waiter polls. A second trigger replaces it, so an earlier
-        /// waiter may start watching the newer instance.
+        /// The first half that played last. Each background waiter is handed its own instance, so a
+        /// second trigger does not change what an earlier waiter watches.
         /// </summary>
         private SoundEffectInstance _instance;
 
@@ -87,7 +87,7 @@ namespace HuntersAndPrey.Core
                 _instance.Play();
                 // The follow-up is queued on a pool thread so Play returns at once and the game
                 // loop does not wait for the first clip.
-                ThreadPool.QueueUserWorkItem(SoundWaiter);
+                ThreadPool.QueueUserWorkItem(SoundWaiter, _instance);
             }
             else
             {
@@ -96,8 +96,9 @@ namespace HuntersAndPrey.Core
         }
 
         /// <summary>
-        /// Busy-waits until the first instance reports Stopped, waits 200 ms, then plays the second
-        /// half. The gap keeps the two clips from running straight into each other.
+        /// Busy-waits until the first instance, handed in as the state, reports Stopped, waits 200 ms,
+        /// then plays the second half. The gap keeps the two clips from running straight into each
+        /// other.
         /// </summary>
         private void SoundWaiter(object state)
         {
@@ -106,7 +107,7 @@ namespace HuntersAndPrey.Core
             // first clip.
             while (stillPlaying)
             {
-                if (_instance.State == SoundState.Stopped)
+                if (((SoundEffectInstance)state).State == SoundState.Stopped)
                 {
                     stillPlaying = false;
                 }

@@ -21,8 +21,8 @@ namespace HuntersAndPrey.Core
         private readonly SoundEffect _deadlyAsTheNight;
 
         /// <summary>
-        /// These instances are shared with the waiter threads, so a second trigger before the first
-        /// finishes replaces the instance that the earlier thread is still polling.
+        /// The first halves that played last. Each waiter thread is handed its own instance, so a
+        /// second trigger does not change what an earlier thread is still polling.
         /// </summary>
         private SoundEffectInstance _instance;
         private SoundEffectInstance _shadowsInstance;
@@ -123,12 +123,12 @@ namespace HuntersAndPrey.Core
                     _instance.Play();
                     // The follow-up clip is scheduled on a pool thread so the game loop never
                     // blocks while waiting for the first clip to finish.
-                    ThreadPool.QueueUserWorkItem(SoundWaiterFerocious);
+                    ThreadPool.QueueUserWorkItem(SoundWaiterFerocious, _instance);
                     break;
                 case Voicelines.LansanixSwiftShadows:
                     _shadowsInstance = _swiftAsTheShadows.CreateInstance();
                     _shadowsInstance.Play();
-                    ThreadPool.QueueUserWorkItem(SoundWaiterShadows);
+                    ThreadPool.QueueUserWorkItem(SoundWaiterShadows, _shadowsInstance);
                     break;
                 // This instance is not stored, so nothing waits on it or chains another clip after
                 // it.
@@ -145,7 +145,7 @@ namespace HuntersAndPrey.Core
             // whole length of the clip.
             while (inLoop)
             {
-                if (_shadowsInstance.State == SoundState.Stopped)
+                if (((SoundEffectInstance)state).State == SoundState.Stopped)
                 {
                     inLoop = false;
                 }
@@ -161,7 +161,7 @@ namespace HuntersAndPrey.Core
             var inLoop = true;
             while (inLoop)
             {
-                if (_instance.State == SoundState.Stopped)
+                if (((SoundEffectInstance)state).State == SoundState.Stopped)
                 {
                     inLoop = false;
                 }

@@ -149,8 +149,9 @@ namespace HuntersAndPrey.States
         }
 
         /// <summary>
-        /// Loads the config and connects. The camera and the local endpoint are set in finally so
-        /// that they are assigned even if connecting throws.
+        /// Loads the config and connects. The camera is set in finally so that it is assigned even
+        /// if connecting throws; a failed connect is printed and leaves no client, and Update then
+        /// goes back to the menu.
         /// </summary>
         public void Initialize(GraphicsDevice graphicsDevice)
         {
@@ -160,20 +161,28 @@ namespace HuntersAndPrey.States
             {
                 _client = new Client.Client(configAccess.Username);
                 _client.Connect(configAccess.ServerIP);
+                _clientEndPoint = _client.ClientEndPoint;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.WriteLine(e.Message);
+                _client = null;
             }
             finally
             {
                 _camera = new Camera(_graphicsDevice.Viewport, 3000, 2000, 1f);
                 _camera.Position = _player.Position;
-                _clientEndPoint = _client.ClientEndPoint;
             }
         }
 
         public override void Update(GameTime gameTime)
         {
+            if (_client == null)
+            {
+                _game.ChangeState(new MenuState(_game, _graphicsDevice, _content));
+                return;
+            }
+
             foreach (UI.Component component in _components)
             {
                 component.Update(gameTime);
@@ -442,8 +451,8 @@ namespace HuntersAndPrey.States
                         case DataIdentifier.Counter:
                             // The counter wraps from 9999 back to 0, so a small number right after
                             // a large one still counts as newer. For example, if the last number
-                            // was 9995, an incoming 3 is newer, but an incoming 9990 is not.
-                            if (_currentSegment.SendNumber > _enemies[_currentSegmentEndpoint].LastSendNumber || (_currentSegment.SendNumber > 0 && _currentSegment.SendNumber < 10 && _enemies[_currentSegmentEndpoint].LastSendNumber > 9990))
+                            // was 9995, an incoming 0 or 3 is newer, but an incoming 9990 is not.
+                            if (_currentSegment.SendNumber > _enemies[_currentSegmentEndpoint].LastSendNumber || (_currentSegment.SendNumber >= 0 && _currentSegment.SendNumber < 10 && _enemies[_currentSegmentEndpoint].LastSendNumber > 9990))
                             {
                                 // This flag carries over to the Position segments that follow from
                                 // the same sender. Stale positions are ignored, while shots, hits

@@ -140,9 +140,8 @@ namespace HuntersAndPrey.States
         {
             spriteBatch.Begin();
 
-            // The _mainFrame source rectangle is in texture pixels, so it only covers the whole
-            // image when the image is at least as large as the viewport.
-            spriteBatch.Draw(_background, Vector2.Zero, _mainFrame, Color.White, 0f, Vector2.Zero, new Vector2(_scaleX, _scaleY),
+            // The whole image, scaled to the viewport.
+            spriteBatch.Draw(_background, Vector2.Zero, null, Color.White, 0f, Vector2.Zero, new Vector2(_scaleX, _scaleY),
                 SpriteEffects.None, 0f);
             // Multiplying White by 0.65 gives a 65% opaque white panel behind the logo.
             spriteBatch.Draw(_backgroundOverlay, _logoBackground, Color.White * 0.65f);

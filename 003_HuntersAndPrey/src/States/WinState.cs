@@ -108,11 +108,11 @@ namespace HuntersAndPrey.States
 
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
+            // Deferred keeps the order of the calls below: background, panels, logo, components, text.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-            // The source rectangle is the viewport size in texture pixels, then scaled; this crops
-            // the image only when it is larger than the viewport.
-            spriteBatch.Draw(_background, Vector2.Zero, _mainFrame, Color.White, 0, new Vector2(0, 0), new Vector2(_scaleX, _scaleY), SpriteEffects.None, 0);
+            // The whole image, scaled to the viewport.
+            spriteBatch.Draw(_background, Vector2.Zero, null, Color.White, 0, new Vector2(0, 0), new Vector2(_scaleX, _scaleY), SpriteEffects.None, 0);
 
             // White at 65% gives a light translucent backing so the black text stays readable over
             // the forest.
