@@ -268,7 +268,7 @@ namespace Server
                 }
                 else
                 {
-                    vector = vector = Vector2.Zero;
+                    vector = Vector2.Zero;
                     return false;
                 }
             }

@@ -238,7 +238,7 @@ namespace Server
 		{
             if (_clients.Count > 0)
             {
-                return _colors[(_clients.Count + _colorOffset) % 24];
+                return _colors[(_clients.Count + _colorOffset) % _colors.Length];
             }
             else
             {
@@ -288,7 +288,7 @@ namespace Server
             for (var i = 0; i < numberOfPlayers; i++)
             {
                 Matrix translationFinal = Matrix.CreateTranslation(new Vector3(middlePointOfSpawns, 0f));
-                Matrix rotation = Matrix.CreateRotationZ((float)4 / numberOfPlayers * i * (float)(Math.PI / 2));
+                Matrix rotation = Matrix.CreateRotationZ(4f / numberOfPlayers * i * (float)(Math.PI / 2));
                 Matrix translationInvert = Matrix.Invert(translationFinal);
                 Matrix scale = Matrix.CreateScale(1f, 1f, 0f);
                 spawnpositions.Add(Vector2.Transform(new Vector2(numberOfPlayers * 150, numberOfPlayers * 150), translationInvert * scale * rotation * translationFinal));

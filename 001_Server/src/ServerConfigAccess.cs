@@ -15,12 +15,12 @@ namespace Server
                 using (var reader = new StreamReader("serverconfig.txt"))
                 {
                     var filedata = reader.ReadToEnd();
-                    var gamestartID = filedata.IndexOf("=");
-                    GameMode = filedata.Substring(gamestartID + 1, filedata.IndexOf("condition") - (gamestartID + 3));
+                    var gamemodeIndex = filedata.IndexOf("=");
+                    GameMode = filedata.Substring(gamemodeIndex + 1, filedata.IndexOf("condition") - (gamemodeIndex + 3));
 
-                    var winconditionID = filedata.IndexOf("condition");
+                    var winconditionIndex = filedata.IndexOf("condition");
                     var winconditionLength = "condition".Length;
-                    WinCondition = int.Parse(filedata.Substring(winconditionID + winconditionLength + 1));
+                    WinCondition = int.Parse(filedata.Substring(winconditionIndex + winconditionLength + 1));
                 }
 
             }
