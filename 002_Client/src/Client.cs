@@ -17,7 +17,6 @@ namespace Client
         private Socket _clientSocket;
         private string _localEndPoint;
         private EndPoint _epServer;
-        private List<Segment> _segments;
         private ConcurrentQueue<Segment> _segmentQueue;
 
         public Client(string name) => Name = name;
@@ -64,7 +63,7 @@ namespace Client
         {
             try
             {
-                byte[] packet = new Byte[4096];
+                byte[] packet = new byte[4096];
                 byte[] bytes;
                 int position = 0;
 
@@ -90,7 +89,7 @@ namespace Client
             {
                 if (_clientSocket != null)
                 {
-                    byte[] byteData = new Server.Segment(string.Empty, DataIdentifier.Logout).GetDataStream();
+                    byte[] byteData = new Segment(string.Empty, DataIdentifier.Logout).GetDataStream();
 
                     // The logout is sent synchronously so it leaves before the socket is closed.
                     _clientSocket.SendTo(byteData, 0, byteData.Length, SocketFlags.None, _epServer);
@@ -112,7 +111,7 @@ namespace Client
                 // Initialising the UDPClient for sending and receiving
                 _segmentQueue = new ConcurrentQueue<Segment>();
 
-                Server.Segment sendSegment = new Server.Segment(Name, DataIdentifier.Login);
+                Segment sendSegment = new Segment(Name, DataIdentifier.Login);
 
                 // Communication is over UDP
                 _clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
@@ -120,8 +119,8 @@ namespace Client
                 // Create the ip for the server, over port 30000
                 IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(serverIpString.Trim()), 30000);
 
-                // Initialise the EndPoint for the server and cast as EndPoint
-                _epServer = (EndPoint)ipEndPoint;
+                // Initialise the EndPoint for the server
+                _epServer = ipEndPoint;
 
                 byte[] buffer = sendSegment.GetDataStream();
 
@@ -171,7 +170,7 @@ namespace Client
             {
                 _clientSocket.EndReceiveFrom(ar, ref _epServer);
 
-                Server.Segment segment;
+                Segment segment;
                 int position = 0;
                 try
                 {
@@ -179,7 +178,7 @@ namespace Client
                     {
                         // Reads consecutive segments from the datagram, with the constructor
                         // advancing position past each one.
-                        segment = new Server.Segment(_dataStream, position, out position);
+                        segment = new Segment(_dataStream, position, out position);
                         // A Null identifier marks the end of the batch and is not queued.
                         if (!segment.DataIdentifier.Equals(DataIdentifier.Null))
                         {
