@@ -31,12 +31,6 @@ namespace HuntersAndPrey
         private Vector2 _scale;
         private Vector2 _arrowTip;
 
-        private Matrix _transformationMatrix;
-        private Matrix _inverseTransformationMatrix;
-        private Matrix _rotationMatrix;
-        private Matrix _inverseRotationMatrix;
-        private Matrix _scaleMatrix;
-
         private Vector2 _corner1Transformed;
         private Vector2 _corner2Transformed;
         private Vector2 _corner3Transformed;

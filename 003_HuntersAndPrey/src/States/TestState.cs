@@ -18,17 +18,12 @@ namespace HuntersAndPrey.States
         private Texture2D _arrowTexture;
         private Texture2D _gizmoTexture;
         private Projectile _projectile;
-        private Vector2 _mousePositionWorldspace;
-        private float _projectileSpeed = 600;
         private Color _helperColor = Color.CornflowerBlue;
-        private GraphicsDevice _graphicsDevice;
         private Texture2D _playerTexture;
-        private int _numberOfPlayersTestSpawn = 12;
         private List<Component> _components;
 
         public TestState(Game1 game, GraphicsDevice graphicsDevice, ContentManager content) : base(game, graphicsDevice, content)
         {
-            _graphicsDevice = graphicsDevice;
             _arrowTexture = content.Load<Texture2D>("Arrow");
             _gizmoTexture = content.Load<Texture2D>("Gizmo_green");
             _playerTexture = content.Load<Texture2D>("pixelarcher_finished");

@@ -24,8 +24,6 @@ namespace HuntersAndPrey.States
         SpriteFont _font;
         string _winningEndpoint;
 
-        Rectangle _mainFrame;
-
         Texture2D _background;
         float _scaleX;
         float _scaleY;
@@ -41,7 +39,6 @@ namespace HuntersAndPrey.States
         {
             // The victory line plays once, when the screen is built, not on each frame.
             SoundManager.Play(voicepack, Voicelines.Victory);
-            _graphicsDevice = graphicsDevice;
             
             // Any mode string other than "deathmatch" is shown as Battle Royale; Draw picks its
             // message from this display name.
@@ -54,8 +51,6 @@ namespace HuntersAndPrey.States
             _winner = _scoreboard.GetName(winningEndpoint);
 
             _background = content.Load<Texture2D>("pixelforest");
-
-            _mainFrame = new Rectangle(0, 0, _graphicsDevice.Viewport.Width, _graphicsDevice.Viewport.Height);
 
             // Separate X and Y factors stretch the background to the viewport without keeping its
             // aspect ratio; a 1280-wide viewport over a 640-wide image gives 2.
@@ -77,7 +72,7 @@ namespace HuntersAndPrey.States
 
             game.IsMouseVisible = true;
 
-            _components = new List<Component>(){};
+            _components = new List<Component>();
 
             // save textures in var
             var buttonTexture = _content.Load<Texture2D>("Button/newButton");

@@ -11,13 +11,9 @@ namespace HuntersAndPrey.UI
     /// </summary>
     public class Button : Component
     {
-        MouseState _currentMouse;
-
         SpriteFont _font;
 
         bool _isHovering;
-
-        MouseState _previousMouse;
 
         Texture2D _texture;
 
