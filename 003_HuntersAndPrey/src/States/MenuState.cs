@@ -20,7 +20,6 @@ namespace HuntersAndPrey.States
 
         private List<Component>        _components;          //List of menu components
 
-        private Rectangle              _mainFrame;           //Frame of the screen
         private Rectangle              _logoBackground;      //Background of the logo
         private float                  _scaleX;              //image scale of the x-axis (cover the whole screen)
         private float                  _scaleY;              //image scale of the y-axis (cover the whole screen)
@@ -40,7 +39,6 @@ namespace HuntersAndPrey.States
         {
             _background      = content.Load<Texture2D>("pixelforest");
 
-            _mainFrame       = new Rectangle(0, 0, graphicsDevice.Viewport.Width, graphicsDevice.Viewport.Height);
             _logo            = content.Load<Texture2D>("logo");
             // Scale factors stretch the background image to the viewport, e.g. a 1920-wide
             // viewport over a 640-wide image gives _scaleX = 3; the cast to float keeps the
@@ -65,12 +63,12 @@ namespace HuntersAndPrey.States
             };
             connectGameButton.Click += ConnectGameButtonOnClick;
 
-            var loadGameButton = new Button(buttonTexture, buttonFont, 1f, true)
+            var testButton = new Button(buttonTexture, buttonFont, 1f, true)
             {
                 Position = new Vector2(graphicsDevice.Viewport.Width / 2f - buttonTexture.Width / 2f, graphicsDevice.Viewport.Height / 2f + 50),
                 Text     = "Test"
             };
-            loadGameButton.Click += LoadGameButton_Click;
+            testButton.Click += TestButtonOnClick;
 
             var quitGameButton = new Button(buttonTexture, buttonFont, 1f, true)
             {
@@ -84,7 +82,7 @@ namespace HuntersAndPrey.States
             _components = new List<Component>
             {
                 connectGameButton,
-                loadGameButton,
+                testButton,
                 quitGameButton
             };
 
@@ -104,11 +102,11 @@ namespace HuntersAndPrey.States
         }
 
         /// <summary>
-        ///     OnClick method of the load game button
+        ///     OnClick method of the test button
         /// </summary>
         /// <param name="sender">button object</param>
         /// <param name="e">event handler args</param>
-        private void LoadGameButton_Click(object sender, EventArgs e)
+        private void TestButtonOnClick(object sender, EventArgs e)
         {
             _game.ChangeState(new TestState(_game, _graphicsDevice, _content));
         }
