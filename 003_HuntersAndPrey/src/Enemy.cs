@@ -20,7 +20,7 @@ namespace HuntersAndPrey
         public bool IsDead { get; set; } = false;
         public Color Color { get; set; }
         public string Voicepack { get; set; } = null;
-        public bool HasLoginVoicePlayer { get; set; } = false;
+        public bool IsLoginVoicePending { get; set; } = false;
 
         public Enemy(string name, Vector2 position, float rotation, Vector2 origin, Vector2 scale, Texture2D model,
             SpriteEffects mirror, Color color) : base(position, rotation, origin, scale, model, mirror)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Eventing.Reader;
 using System.Threading;
 using HuntersAndPrey.Core;
 using HuntersAndPrey.UI;
@@ -23,9 +22,8 @@ namespace HuntersAndPrey.States
     /// </summary>
     public class GameState : State
     {
-        private readonly GraphicsDevice _graphicsDevice;
         public static Client.Client _client;
-        private double _sendsPerSecond;
+        private double _timeSinceLastSend;
         private int _counter = 10;
         private string _clientEndPoint;
         private readonly Dictionary<string, Enemy> _enemies;
@@ -67,7 +65,6 @@ namespace HuntersAndPrey.States
         private readonly Mutex _mutex = new Mutex();
 
         private readonly Button _startGameButton;
-        private int _soundCounter;
         private string _gamemode;
 
         private bool _gameStarted;
@@ -79,8 +76,6 @@ namespace HuntersAndPrey.States
         public GameState(Game1 game, GraphicsDevice graphicsDevice, ContentManager content) : base(game,
             graphicsDevice, content)
         {
-            _graphicsDevice = graphicsDevice;
-
             _player = new Player(
                 Vector2.Zero,
                 0f,
@@ -325,11 +320,11 @@ namespace HuntersAndPrey.States
             }
 
 
-            _sendsPerSecond += gameTime.ElapsedGameTime.TotalSeconds;
+            _timeSinceLastSend += gameTime.ElapsedGameTime.TotalSeconds;
             // Roughly 60 batches are sent each second, at least 1/60 s ≈ 16.7 ms apart. The timer
             // is reset to zero, so any extra frame time is dropped. Once the player is dead in
             // last-one-standing, nothing is sent.
-            if (_sendsPerSecond >= 1f / 60f && !_player.IsDead)
+            if (_timeSinceLastSend >= 1f / 60f && !_player.IsDead)
             {
                 // The counter stays within 0..9999, which matches the wrap check in HandleReceive.
                 if (_counter > 9999)
@@ -378,7 +373,7 @@ namespace HuntersAndPrey.States
                 _sendSegments.Clear();
                 _mutex.ReleaseMutex();
 
-                _sendsPerSecond = 0;
+                _timeSinceLastSend = 0;
                 _counter++;
             }
 
@@ -607,9 +602,9 @@ namespace HuntersAndPrey.States
                             // The greeting line plays only on the first Voicepack segment after
                             // this enemy logs in. Later segments, which arrive with every send,
                             // only update the pack.
-                            if (_enemies[_currentSegmentEndpoint].HasLoginVoicePlayer)
+                            if (_enemies[_currentSegmentEndpoint].IsLoginVoicePending)
                             {
-                                _enemies[_currentSegmentEndpoint].HasLoginVoicePlayer = false;
+                                _enemies[_currentSegmentEndpoint].IsLoginVoicePending = false;
                                 SoundManager.Play(_enemies[_currentSegmentEndpoint].Voicepack, Voicelines.HeroicLine);
                             }
 
@@ -664,7 +659,7 @@ namespace HuntersAndPrey.States
                                         // example, with 3 alive it becomes x and y from -2225,
                                         // with width and height 4500.
                                         _battleFieldDimensions = new Rectangle(-2000 - _scoreboard.NumberOfPlayersAlive() * 75, -2000 - _scoreboard.NumberOfPlayersAlive() * 75, 4000 + _scoreboard.NumberOfPlayersAlive() * 150, 4000 + _scoreboard.NumberOfPlayersAlive() * 150);
-                                        _enemies[_currentSegment.GetEndpoint()].HasLoginVoicePlayer = true;
+                                        _enemies[_currentSegment.GetEndpoint()].IsLoginVoicePending = true;
                                     }
                                     break;
 
