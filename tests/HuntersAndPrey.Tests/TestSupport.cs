@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -34,20 +33,10 @@ namespace HuntersAndPrey.Tests
             _folder = Directory.CreateTempSubdirectory("server").FullName;
             File.WriteAllText(Path.Combine(_folder, "serverconfig.txt"), $"gamemode={gamemode}\r\ncondition={condition}");
             _process = Terminal.Start("Server.dll", _folder, _output);
-            // The server is listening once port 30000 can no longer be bound.
-            Wait.Until(() =>
-            {
-                try
-                {
-                    using var probe = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                    probe.Bind(new IPEndPoint(IPAddress.Loopback, 30000));
-                    return false;
-                }
-                catch (SocketException)
-                {
-                    return true;
-                }
-            }, "the server to listen");
+            // The server is listening once port 30000 shows among the UDP listeners. (A probe that
+            // binds the port itself could take it just as the server binds, and stop the server.)
+            Wait.Until(() => IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == 30000),
+                "the server to listen");
         }
 
         public string Output
